@@ -1,0 +1,11 @@
+using System.Xml.Serialization;
+
+namespace PelsaVan.ThirdPartyCertification
+{
+    [XmlRoot("tpc")]
+    public class FccVerbiageResponse : TpcResponse
+    {
+        [XmlElement("fccverbiage")]
+        public string FccVerbiage { get; set; }
+    }
+}

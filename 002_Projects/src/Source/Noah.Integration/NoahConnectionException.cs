@@ -1,0 +1,11 @@
+namespace Noah.Integration
+{
+    using Himsa.Noah.Modules;
+    using System;
+
+    public class NoahConnectionException : NoahException
+    {
+        internal NoahConnectionException(ConnectRes connectResult, Exception innerException)
+            : base("Unable to connect to Noah.", connectResult.ToString(), innerException) { }
+    }
+}

@@ -1,0 +1,6 @@
+namespace RalreNo.NoahCertificationModule.Converters
+{
+    public class BooleanStringConverter : BooleanValueConverter<string>
+    {
+    }
+}

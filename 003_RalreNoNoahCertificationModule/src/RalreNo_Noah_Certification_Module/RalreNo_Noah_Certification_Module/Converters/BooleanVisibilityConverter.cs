@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace RalreNo.NoahCertificationModule.Converters
+{
+    public class BooleanVisibilityConverter : BooleanValueConverter<Visibility>
+    {
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace RalreNo.NoahCertificationModule.ViewModels
+{
+    public interface IRequestClose
+    {
+        event EventHandler RequestClose;
+        bool AllowClose();
+    }
+}
