@@ -2,7 +2,7 @@ using System.Configuration;
 
 namespace PelsaVan.ThirdPartyCertification
 {
-    public class TpcConfiguration : ConfigurationElement
+    public class TpcConfiguration : ConfigurationSection
     {
         [ConfigurationProperty("apiBaseAddress", IsRequired = true)]
         public string ApiBaseAddress

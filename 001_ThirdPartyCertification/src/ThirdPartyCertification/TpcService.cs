@@ -21,6 +21,10 @@ namespace PelsaVan.ThirdPartyCertification
             Trace.TraceInformation("Connecting to PelsaVan TPC PROD.");
         }
 
+        public TpcService(TpcConfiguration configuration) : this(configuration?.ApiBaseAddress, configuration?.ApiLicense)
+        {
+        }
+
         private TpcService(string apiBaseAddress, string apiLicense)
         {
             if (string.IsNullOrWhiteSpace(apiBaseAddress))
