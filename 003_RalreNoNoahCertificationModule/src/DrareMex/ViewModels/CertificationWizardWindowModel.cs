@@ -9,7 +9,6 @@ namespace RalreNo.NoahCertificationModule.ViewModels {
     using Noah.Integration;
     using RalreNo.NoahCertificationModule.Commands;
     using RalreNo.NoahCertificationModule.Converters;
-    using RalreNo.NoahCertificationModule.Extensions;
     using RalreNo.NoahCertificationModule.Properties;
     using RalreNo.NoahCertificationModule.Services;
     using PelsaVan.ThirdPartyCertification;
@@ -250,50 +249,19 @@ namespace RalreNo.NoahCertificationModule.ViewModels {
             try {
                 var notes = new[] { Resources.Note_ConfirmPatientInfo1, Resources.Note_ConfirmPatientInfo2, Resources.Note_ConfirmPatientInfo3 };
 
-                var model = _noahModuleService.GetUserData<Models.CertificationWizardWindowModel>() ?? new Models.CertificationWizardWindowModel();
-                var professionalsTask = _tpcService.GetProfessionals();
-                var customersTask = _tpcService.GetCustomers();
                 var pelsaVanModels = await _tpcService.GetPelsaVanModelsAsync();
-                _certification = new CertificationModel {
-                    ActCode = Resources.ActCode,
-                    Customer = _noahModuleService.GetCurrentPatientData().ToCustomer(_tpcService,pelsaVanModels).Override(((model.PreviousCertification?.LastUpdatedData as Models.CertificationWizardWindowModel)?.Certification?.Customer ?? new CertificationModel().Customer),Models.Customer.TypeDescriptor),
-                    HearingLossCertificationAgreement = model.PreviousCertification?.HearingLossCertificationAgreement ?? true,
-                    InternalReferenceCode = model.PreviousCertification?.Code ?? Guid.NewGuid().ToString(),
-                    Provider = model.PreviousCertification?.Provider ?? new Provider
-                    {
-                        Address = Resources.Provider_Address,
-                        BusinessName = Resources.Provider_BusinessName,
-                        City = Resources.Provider_City,
-                        Descriptor = Resources.Provider_Descriptor,
-                        Email = Resources.Provider_Email,
-                        ProfAcctId = Convert.ToInt32(Resources.Provider_ProfAcctId),
-                        State = Resources.Provider_State,
-                        Taxid = Resources.Provider_TaxId,
-                        Telephone = Convert.ToInt64(Resources.Provider_Telephone),
-                        Zip = Resources.Provider_Zip,
-                        Npi = Resources.Provider_NationalProviderId,
-                    },
-                    Professional = (_noahModuleService.GetUserData<Professional[]>() ?? new Professional[0]).OrderByDescending(p => p.LastSelected).FirstOrDefault() ?? new Professional(),
-                    PelsaVanSvrName = Resources.PelsaVanSvrName,
-                    PelsaVanSvrAuth = Resources.PelsaVanSvrAuth,
-                    LocalAgency = new PelsaVanAgency
-                    {
-                        Address1 = Resources.LocalAgency_Address,
-                        Address2 = Resources.LocalAgency_Address2,
-                        City = Resources.LocalAgency_City,
-                        Descriptor = Resources.LocalAgency_Name,
-                        State = Resources.LocalAgency_State,
-                        Zip = Resources.LocalAgency_Zip,
-                    },
+                _certification = new CertificationModel(await _tpcService.GetFccVerbiageAsync()) {
+                    HearingLossCertificationAgreement = true,
                 };
-                _certification.Customer.Notes = string.Join(Environment.NewLine, notes.Where(n => !_certification.Customer.Notes.Contains(n)).Prepend(_certification.Customer.Notes));
                 _pages.Add(new GettingStartedViewModel());
-                _pages.Add(new PatientInformationWizardPageViewModel(_certification, _phoneNumberConverter, customersTask));
-                _pages.Add(new ProfessionalInformationWizardPageViewModel(_certification,professionalsTask));
+                _pages.Add(new PatientWizardPageViewModel(_certification, pelsaVanModels, _phoneNumberConverter, _noahModuleService.GetCurrentPatient()));
+                _certification.Customer.Notes = string.Join(Environment.NewLine, notes.Where(n => !(_certification.Customer.Notes ?? string.Empty).Contains(n)).Prepend(_certification.Customer.Notes));
+                _pages.Add(new ProfessionalWizardPageViewModel(_certification, _noahModuleService.GetUserData<Professional[]>() ?? new Professional[0], _phoneNumberConverter, _messageService));
                 _pages.Add(new ConfirmationWizardPageViewModel(_certification, _phoneNumberConverter));
             }
             catch (Exception exception) {
                 Trace.TraceError(exception.Message);
+                IsSoftwareUpgradeRequired = (exception as TpcException)?.ErrorCode == TpcErrorCode.SoftwareUpgradeRequired;
 
                 throw new Exception(Resources.Error_LoadingWizardFailed, exception);
             }

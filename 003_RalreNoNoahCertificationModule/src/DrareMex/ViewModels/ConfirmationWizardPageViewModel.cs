@@ -41,7 +41,7 @@ namespace RalreNo.NoahCertificationModule.ViewModels {
         }
         
         /// <summary>Gets a flag that indicates if the patient can subscribe to high speed internet.</summary>
-        public bool PatientHasHighSpeedInternet { get { return _certification.Customer.Chs == PelsaVan.ThirdPartyCertification.Service.Yes; } }
+        public bool PatientHasHighSpeedInternet { get { return _certification.Customer.Chs == PelsaVan.ThirdPartyCertification.Service.HighSpeedInternet; } }
 
         /// <summary>Gets the patient's notes about the certification and caption[s].</summary>
         public string PatientNotes { get { return _certification.Customer.Notes; } }

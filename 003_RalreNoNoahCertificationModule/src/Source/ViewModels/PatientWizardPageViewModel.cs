@@ -208,7 +208,7 @@ namespace RalreNo.NoahCertificationModule.ViewModels
             {
                 SetProperty(
                     () => Equals(_hasHighSpeedInternet, value),
-                    () => { _certification.Customer.Chs = (_hasHighSpeedInternet = value) == true ? Service.HighSpeedInternet : Service.Pstn; },
+                    () => { _certification.Customer.Chs = (_hasHighSpeedInternet = value) == true ? Service.HighSpeedInternet : Service.TelephoneService; },
                     nameof(HasHighSpeedInternet));
             }
         }
