@@ -1,0 +1,12 @@
+using System.Windows;
+
+namespace RalreNo.NoahCertificationModule.Views
+{
+    public partial class JournalEntryWindow : Window
+    {
+        public JournalEntryWindow()
+        {
+            InitializeComponent();
+        }
+    }
+}
