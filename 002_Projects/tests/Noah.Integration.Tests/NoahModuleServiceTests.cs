@@ -23,7 +23,7 @@ namespace Noah.Integration.Tests
             NoahHost.Reset();
         }
 
-        private static Himsa.Noah.Modules.Action JournalAction(short code)
+        private static Himsa.Noah.Modules.Action JournalAction(short code, string text = "Sent to TPC.")
         {
             var action = new Himsa.Noah.Modules.Action
             {
@@ -31,7 +31,7 @@ namespace Noah.Integration.Tests
                 CreateDate = new DateTime(2026, 1, 2),
                 DataType = new DataType { Code = code, Format = 100, FormatExt = 0 }
             };
-            action.SetPublicData(Encoding.ASCII.GetBytes("Sent to TPC."));
+            action.SetPublicData(Encoding.UTF8.GetBytes(text));
             return action;
         }
 
@@ -50,6 +50,12 @@ namespace Noah.Integration.Tests
                 Assert.Equal("Certified", entry.Subject);
                 Assert.Equal("Sent to TPC.", entry.Text);
                 Assert.Equal(new DateTime(2026, 1, 2), entry.CreatedDate);
+            }
+
+            NoahHost.LaunchInfo = new LaunchInfo { ModuleId = moduleId, Action = JournalAction(256, "Zoë Peña was sent to TPC.") };
+            using (var service = new NoahModuleService())
+            {
+                Assert.Equal("Zoë Peña was sent to TPC.", service.Connect().Text);
             }
 
             NoahHost.LaunchInfo = new LaunchInfo { ModuleId = moduleId, Action = JournalAction(257) };
@@ -115,6 +121,9 @@ namespace Noah.Integration.Tests
             Assert.Equal("Certified", action.Description);
             Assert.Equal(new short[] { 256, 100, 0 }, new[] { action.DataType.Code, action.DataType.Format, action.DataType.FormatExt });
             Assert.Equal("Sent to TPC.", Encoding.ASCII.GetString(action.GetPublicData()));
+
+            this._service.CreateJournalEntryForCurrentPatient("Certified", "Zoë Peña was sent to TPC.");
+            Assert.Equal("Zoë Peña was sent to TPC.", Encoding.UTF8.GetString(NoahHost.CurrentSession.Actions.Last().GetPublicData()));
         }
 
         [Fact]

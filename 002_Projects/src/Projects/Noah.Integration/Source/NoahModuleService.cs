@@ -166,7 +166,7 @@ namespace Noah.Integration
             {
                 var createdDate = action.CreateDate;
                 var subject = action.Description;
-                var text = Encoding.ASCII.GetString(action.GetPublicData());
+                var text = Encoding.UTF8.GetString(action.GetPublicData());
 
                 journalEntry = new JournalEntry(subject, text, createdDate);
             }
@@ -200,7 +200,7 @@ namespace Noah.Integration
                     }
                 };
 
-                result.SetPublicData(Encoding.ASCII.GetBytes(journalEntry.Text));
+                result.SetPublicData(Encoding.UTF8.GetBytes(journalEntry.Text));
             }
 
             Trace.WriteLine("Build Journal Entry Noah Action... Complete.");
