@@ -34,7 +34,7 @@ namespace PelsaVan.ThirdPartyCertification
         {
             get
             {
-                if (PelsaVanModel.ModelId == 0)
+                if (PelsaVanModel == null || PelsaVanModel.ModelId == 0)
                     return null;
                 return PelsaVanModel.ModelId.ToString();
             }

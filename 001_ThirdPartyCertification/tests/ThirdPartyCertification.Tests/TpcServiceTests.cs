@@ -86,6 +86,9 @@ namespace PelsaVan.ThirdPartyCertification.Tests
             received = _server.Customers[await _service.SubmitForCertification(customer, professional)];
             Assert.Null(received["chs"]);
             Assert.Null(received["modeltypes"]);
+
+            customer.PelsaVanModel = null;
+            Assert.Null(_server.Customers[await _service.SubmitForCertification(customer, professional)]["modeltypes"]);
         }
 
         [Fact]
