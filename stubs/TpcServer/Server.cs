@@ -87,7 +87,8 @@ namespace TpcServer
 
         private void Answer(HttpListenerContext context)
         {
-            using (var response = context.Response)
+            var response = context.Response;
+            try
             {
                 NameValueCollection form;
                 using (var reader = new StreamReader(context.Request.InputStream))
@@ -105,6 +106,10 @@ namespace TpcServer
 
                 response.ContentType = "text/xml";
                 answer.Save(response.OutputStream);
+            }
+            finally
+            {
+                response.Close();
             }
         }
 
