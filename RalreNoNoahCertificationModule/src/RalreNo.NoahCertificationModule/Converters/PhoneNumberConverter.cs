@@ -9,14 +9,14 @@ namespace RalreNo.NoahCertificationModule.Converters
     {
         public string Convert(Int64 value)
         {
-            String value64 = (value == 0) ? String.Empty : value.ToString();
+            String phoneNumber = (value == 0) ? String.Empty : value.ToString();
 
-            if (value64.Length == 10)
+            if (phoneNumber.Length == 10)
             {
-                value64 = value.ToString("(000) 000-0000");
+                phoneNumber = value.ToString("(000) 000-0000");
             }
 
-            return value64;
+            return phoneNumber;
         }
 
         public Int64 ConvertBack(string value)
