@@ -163,7 +163,7 @@ namespace RalreNo.NoahCertificationModule.ViewModels {
         /// <summary>Gets the command that instructs the application to submit the user's certification.</summary>
         private ActionCommandViewModel SubmitForCertificationCommand {
             get {
-                return _submitForCertificationCommand ?? (_submitForCertificationCommand = new ActionCommandViewModel(new ActionCommand(() => RunTask(SubmitForCertificaitonAsync, Resources.Label_SubmittingCertification),() => IsCurrentTaskCompleted() && !(CurrentPage?.HasErrors ?? true)), Resources.Button_CertifyAndSubmit));
+                return _submitForCertificationCommand ?? (_submitForCertificationCommand = new ActionCommandViewModel(new ActionCommand(() => RunTask(SubmitForCertificationAsync, Resources.Label_SubmittingCertification),() => IsCurrentTaskCompleted() && !(CurrentPage?.HasErrors ?? true)), Resources.Button_CertifyAndSubmit));
             }
         }
 
@@ -274,7 +274,7 @@ namespace RalreNo.NoahCertificationModule.ViewModels {
         /// <summary>
         /// Checks the validity of the objects created by this wizard and submits them to the third-party.
         /// </summary>
-        private async Task SubmitForCertificaitonAsync() {
+        private async Task SubmitForCertificationAsync() {
 
             Trace.WriteLine("Submit Certificaiton...");
 
