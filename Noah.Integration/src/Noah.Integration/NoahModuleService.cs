@@ -217,6 +217,7 @@ namespace Noah.Integration
             {
                 Trace.TraceWarning("Noah Force Disconnect Notification.");
                 this._moduleApi.Disconnect();
+                this.Connected = false;
                 this.NoahDisconnected?.Invoke(this, EventArgs.Empty);
             }
         }

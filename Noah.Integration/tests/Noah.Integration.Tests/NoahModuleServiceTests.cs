@@ -141,7 +141,7 @@ namespace Noah.Integration.Tests
         }
 
         [Fact]
-        public void ForceDisconnect_RaisesNoahDisconnected()
+        public void ForceDisconnect_RaisesNoahDisconnected_AndLeavesTheServiceDisconnected()
         {
             var disconnected = false;
             this._service.NoahDisconnected += (s, e) => disconnected = true;
@@ -150,6 +150,7 @@ namespace Noah.Integration.Tests
             NoahHost.SendForceDisconnect();
 
             Assert.True(disconnected);
+            Assert.False(this._service.Connected);
         }
 
         [Fact]
