@@ -253,6 +253,7 @@ namespace RalreNo.NoahCertificationModule.ViewModels {
                 _certification = new CertificationModel(await _tpcService.GetFccVerbiageAsync()) {
                     HearingLossCertificationAgreement = true,
                 };
+                _pages.Clear();
                 _pages.Add(new GettingStartedViewModel());
                 _pages.Add(new PatientWizardPageViewModel(_certification, pelsaVanModels, _phoneNumberConverter, _noahModuleService.GetCurrentPatient()));
                 _certification.Customer.Notes = string.Join(Environment.NewLine, notes.Where(n => !(_certification.Customer.Notes ?? string.Empty).Contains(n)).Prepend(_certification.Customer.Notes));

@@ -220,7 +220,7 @@ namespace RalreNo.NoahCertificationModule.ViewModels
         private async Task InitializeAsync()
         {
             await Task.Run(() => LoadProfessionals());
-            SelectedProfessional = Professionals.Count() > 2 ? null : Professionals.Last();
+            SelectedProfessional = Professionals?.Count() > 2 ? null : Professionals?.Last();
         }
 
         /// <summary>
